@@ -1,0 +1,28 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine's state is global, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Loads the example's scenes and reaches into them by name, as the scripts do.
+static class Play
+{
+    public static void load(string scene)
+    {
+        Host.Reset();
+        Scenes.register();
+        Host.LoadScene(scene);
+    }
+
+    // A path of names from a root object, e.g. "Canvas/HudPanel/FuelBar".
+    public static Transform find(string path)
+    {
+        string[] names = path.Split('/');
+        Transform t = GameObject.Find(names[0]).transform;
+        foreach (string name in names.Skip(1)) t = t.Find(name);
+        return t;
+    }
+
+    public static T get<T>(string path) => find(path).GetComponent<T>();
+}
