@@ -71,6 +71,7 @@ public class TerrainUIControl : MonoBehaviour
         tGen.ampVar = ampSlider.value;
         tGen.freqVar = freqSlider.value;
         tGen.terrainHeight = heightSlider.value;
+        if (int.TryParse(SeedInput.text, out int newSeed)) tGen.worldSeed = newSeed;
 
         octaves.text = tGen.detailLevel.ToString("F0");
         amp.text = tGen.ampVar.ToString("F1");
