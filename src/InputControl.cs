@@ -285,7 +285,8 @@ public class InputControl : MonoBehaviour
     {
         if (!isMouseOverUI())
         {
-
+            Vector2 landerScreenPoint = Camera.main.WorldToScreenPoint(lander.transform.position);
+            lander.setRoll((Vector2)Input.mousePosition - landerScreenPoint);
         }
     }
 
@@ -293,7 +294,7 @@ public class InputControl : MonoBehaviour
     {
         if (!isMouseOverUI())
         {
-
+            lander.roll(-Mathf.Clamp(Input.GetTouch(0).deltaPosition.x, -1, 1));
         }
     }
 

@@ -26,3 +26,19 @@ static class Play
 
     public static T get<T>(string path) => find(path).GetComponent<T>();
 }
+
+// Runs a look at the scene inside the next frame, after the scene's own updates.
+public class Probe : MonoBehaviour
+{
+    System.Action look;
+
+    void Update() => look();
+
+    public static void duringFrame(System.Action look)
+    {
+        Probe probe = new GameObject("Probe").AddComponent<Probe>();
+        probe.look = look;
+        Host.Step();
+        Object.Destroy(probe.gameObject);
+    }
+}
