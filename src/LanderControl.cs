@@ -231,11 +231,11 @@ public class LanderControl : MonoBehaviour {
         // drill
         if (drillOn) {
             // is landed, drill resource
-            if (isLanded()) {
+            if (isLanded() && curLandingZone != null) {
                 drillResource();
             } else { // sanity check: if drill is on, but no landing zone is available, or not landed, stop drilling
-                // Drilling goes off as soon as the lander is not landed; toggleDrill flips
-                // drillOn, which is true here.
+                // Drilling goes off as soon as the lander is not landed or has no pad; toggleDrill
+                // flips drillOn, which is true here.
                 toggleDrill();
             }
         }
