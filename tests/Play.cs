@@ -32,7 +32,11 @@ public class Probe : MonoBehaviour
 {
     System.Action look;
 
-    void Update() => look();
+    void Update()
+    {
+        look();
+        enabled = false;
+    }
 
     public static void duringFrame(System.Action look)
     {
