@@ -460,6 +460,7 @@ public class UIControl : MonoBehaviour
         sectionDirectoryPanel.gameObject.SetActive(true);
         // set deorbit cost display
         float fuelUse = 250000 * 2 * lander.getFuelUse()*lander.updateMass();
+        deorbitCostDisplay.text = fuelUse.ToString("F1");
         Debug.Log("deorbit fuel = " + fuelUse);
     }
 
