@@ -219,9 +219,7 @@ public class LanderControl : MonoBehaviour {
             float terrainHeight = terrainGenerator.getHeight(position.x);
             float positionHeight = position.y;
             landerAGLMovingAvg += positionHeight - terrainHeight;
-            // Assigns rather than adds, so after the division this holds the last height divided
-            // by the count, not a mean.
-            terrainHeightMovingAvg = terrainHeight;
+            terrainHeightMovingAvg += terrainHeight;
         }
 
         // Count is at least 1 here because a position was just added.
