@@ -27,7 +27,7 @@ namespace UnityEngine
         // Whether Application.Quit() was called.
         public static bool quit;
 
-        public static int frame { get; private set; }
+        internal static int frame { get; private set; }
 
         private static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();

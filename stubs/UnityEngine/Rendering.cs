@@ -64,8 +64,6 @@ namespace UnityEngine
 
         public void SetPositions(Vector3[] positions) =>
             Array.Copy(positions, points, Math.Min(positions.Length, points.Length));
-
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     public class Mesh : Object

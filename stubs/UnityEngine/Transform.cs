@@ -14,7 +14,7 @@ namespace UnityEngine
         private Quaternion localRot = Quaternion.identity;
         private Vector3 scale = new Vector3(1, 1, 1);
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
 
         public void SetParent(Transform p) => SetParent(p, true);
 
