@@ -49,7 +49,6 @@ namespace UnityEngine.UI
     public class Text : Behaviour
     {
         public string text = "";
-        public Color color = new Color(0, 0, 0);
     }
 
     public class Image : Behaviour
