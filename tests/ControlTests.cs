@@ -31,8 +31,7 @@ public class EngineTests
     [Fact]
     public void wPushesAlongUpBurnsFuelShowsTheFlameAndStopsWhenEmpty()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Assert.Equal(1200, body.mass);
         SpriteRenderer flame = Play.get<SpriteRenderer>("Lander/ThrustSprite/Sprite");
         Image fuelBar = Play.get<Image>("Canvas/HudPanel/FuelBar/FuelBarLevel");
@@ -68,8 +67,7 @@ public class EngineTests
     [Fact]
     public void eachThrottleSchemeThrustsFromItsOwnInputAndNotOverTheUI()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
 
         // Tap, the default.
         Assert.Equal(0, burn());
@@ -139,8 +137,7 @@ public class AttitudeTests
     [Fact]
     public void dAndATurnOppositeWaysAndLightTheirThrusters()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         string thrusters = "Lander/RCSThrusters/";
         bool[] lit = null;
         void look() => lit = new[] {
@@ -166,8 +163,7 @@ public class AttitudeTests
     [Fact]
     public void eachAttitudeSchemeTurnsTheLander()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
 
         attitudeScheme(AttitudeControl.Buttons);
@@ -216,8 +212,7 @@ public class AttitudeTests
     [Fact]
     public void analogStickKnobFollowsThePointerWithinItsTravelAndRecentres()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         attitudeScheme(AttitudeControl.AnalogSlider);
         Play.get<UIControl>("Canvas").landerStationTP();
         Host.Step(3);

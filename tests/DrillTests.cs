@@ -11,8 +11,7 @@ public class DrillTests
     // Sets the lander upright and still on pad 0, held there as the ground would, touching it.
     void landOnPad(bool onPad = true)
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Physics2D.gravity = Vector2.zero;
         lander = Play.get<LanderControl>("Lander");
         pad = Play.get<LandingZone>("Terrain/Chunk 0/LZ 0");

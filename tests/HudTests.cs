@@ -13,8 +13,7 @@ public class HudTests
     [Fact]
     public void hudArrowsAndCamerasFollowTheLander()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Physics2D.gravity = Vector2.zero;
         body.velocity = new Vector2(16, -9);
         Host.Step();
@@ -50,8 +49,7 @@ public class HudTests
     [Fact]
     public void optionsAndHelpOpenOneAtATimeAndTheAttitudeDropdownShowsInvertOnlyForButtons()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
         Play.get<Dropdown>("Canvas/OptionsPanel/OptionsList/Throttle/ThrottleDropdown").value = (int)ThrottleControl.Slider;
         Host.Step();
@@ -79,8 +77,7 @@ public class HudTests
     [Fact]
     public void cheatsChangeFuelHoldPlaceTrajectoryAndThrust()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
         LanderControl control = Play.get<LanderControl>("Lander");
 
@@ -124,8 +121,7 @@ public class HudTests
     [Fact]
     public void debugLinesRestartMenuAndExit()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
         Assert.Null(GameObject.Find("DebugCanvas"));
         ui.toggleDebugWindow(true);
@@ -147,8 +143,7 @@ public class HudTests
         Host.Step();
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Play.get<UIControl>("Canvas").exitGame();
         Assert.True(Host.quit);
         Host.quit = false;

@@ -15,8 +15,7 @@ public class OrbitTests
     [Fact]
     public void gravityFadesWithOrbitalSpeedTheMapWrapsAndTheLanderReachesTheStation()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
 
         lander.velocity = new Vector2(orbitalSpeed(lander.position.y), 0);
@@ -55,8 +54,7 @@ public class OrbitTests
     [Fact]
     public void inOrbitRcsPushesAlongTheLandersOwnAxesAndTheMainEngineSkipsACall()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Physics2D.gravity = Vector2.zero;
         lander.transform.up = Vector3.right;
         lander.velocity = Vector2.zero;
@@ -132,8 +130,7 @@ public class DockingTests
     [Fact]
     public void alignedAdaptersLockAfterTwoSecondsAndFReleasesBothSides()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         meet();
         Host.Step(2);
         Assert.Equal(Color.green, light("Lander", "LockL"));
@@ -168,8 +165,7 @@ public class DockingTests
     [Fact]
     public void losingTheContactDuringTheCountdownCancelsIt()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         meet();
         Host.Step(50);
         Host.EndContact(magnetOf("Lander", "LockR"), magnetOf("Station", "LockR"));

@@ -15,6 +15,13 @@ static class Play
         Host.LoadScene(scene);
     }
 
+    // GameScene after the frames that show its chunks and start their pads.
+    public static void startGame()
+    {
+        load("GameScene");
+        Host.Step(2);
+    }
+
     // A path of names from a root object, e.g. "Canvas/HudPanel/FuelBar".
     public static Transform find(string path)
     {

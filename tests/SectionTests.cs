@@ -14,8 +14,7 @@ public class SectionTests
     [Fact]
     public void deorbitShowsTheCostAndASectionButtonSendsTheLanderThere()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Play.get<Button>("Canvas/OrbitButton").onClick.Invoke();
         Host.Step();
         Play.get<Button>("Canvas/DeorbitButton").onClick.Invoke();

@@ -11,8 +11,7 @@ public class TerrainTests
     [Fact]
     public void chunksAroundTheLanderAreShownWithPadsAndTheSameSeedGivesTheSameGround()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         Transform terrain = Play.find("Terrain");
         Assert.Equal(20, terrain.childCount);
         for (int n = -10; n < 10; n++)
@@ -44,8 +43,7 @@ public class TerrainTests
     [Fact]
     public void heightsAtNegativePositionsAndPadQuantitiesFollowTheRules()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         TerrainGenerator generator = Play.get<TerrainGenerator>("Terrain");
         Assert.Equal(chunkHeights("Chunk -2")[70], generator.getHeight(-130));
         Assert.Equal(chunkHeights("Chunk -1")[0], generator.getHeight(-100));
@@ -64,8 +62,7 @@ public class TerrainOptionsTests
     [Fact]
     public void terrainModeFreezesTheLanderMovesTheCameraAndRebuildsTheGround()
     {
-        Play.load("GameScene");
-        Host.Step(2);
+        Play.startGame();
         UIControl ui = Play.get<UIControl>("Canvas");
         TerrainGenerator generator = Play.get<TerrainGenerator>("Terrain");
         Transform lander = Play.find("Lander");
