@@ -29,6 +29,13 @@ public class OrbitTests
         lander.velocity = new Vector2(100, 0);
         Host.Step(2);
         Assert.InRange(lander.position.x, -40000, -39990);
+        lander.position = new Vector2(-39995, 600);
+        lander.velocity = new Vector2(-500, 0);
+        Host.Step(12);
+        Assert.InRange(lander.position.x, 39800, 40000);
+        Assert.True(lander.velocity.x < 0);
+        Host.Step(5);
+        Assert.InRange(lander.position.x, 39700, 39900);
 
         Assert.Equal(1500, station.position.y, 0.01f);
         Assert.Equal(orbitalSpeed(1500), station.velocity.x, 0.01f);

@@ -147,8 +147,9 @@ namespace UnityEngine
                 messages[(type, message)] = method;
             }
             if (method == null) return;
+            // As in the engine, a message's exception is logged and the frame goes on.
             try { method.Invoke(target, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            catch (TargetInvocationException e) { Debug.Log(e.InnerException); }
         }
 
         // Moves each dynamic body by its forces and gravity, then tells touching triggers they stay.
