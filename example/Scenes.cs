@@ -176,8 +176,8 @@ public static class Scenes
             child(made, sprite, false).AddComponent<SpriteRenderer>();
     }
 
-    // An adapter with two locks; each lock has a light and a magnet whose poles stand apart from
-    // the mate magnet's poles when the locks align.
+    // An adapter with two locks; each lock has a light and a magnet a little behind it, inside its
+    // craft, so aligned locks put two magnets face to face: they pull, and flipped they push apart.
     static void dockingAdapter(GameObject craft, Vector3 localPosition, float turn, Vector3 leftLock, Vector3 rightLock)
     {
         GameObject adapter = child(craft, "DockingAdapter", localPosition);
@@ -188,7 +188,7 @@ public static class Scenes
             GameObject dockLock = child(adapter, name, position);
             dockLock.AddComponent<DockLock>();
             dockLock.AddComponent<SpriteRenderer>();
-            GameObject magnet = child(dockLock, "Magnet", new Vector3(0, 0.3f, 0));
+            GameObject magnet = child(dockLock, "Magnet", new Vector3(0, -0.3f, 0));
             magnet.AddComponent<BoxCollider2D>().isTrigger = true;
             magnet.AddComponent<Magnet>();
             child(magnet, "N", new Vector3(0, 0.5f, 0));

@@ -155,10 +155,11 @@ public class DockingTests
         Assert.True(Play.find("Canvas/UndockButton").gameObject.activeSelf);
         Assert.False(Play.find("Canvas/DeorbitButton").gameObject.activeSelf);
 
+        Rigidbody2D station = Play.get<Rigidbody2D>("Station"), lander = Play.get<Rigidbody2D>("Lander");
+        station.bodyType = lander.bodyType = RigidbodyType2D.Dynamic;
         Host.keys.Add(KeyCode.F);
         Host.Step();
         Host.keys.Clear();
-        foreach (string name in locks) Host.EndContact(magnetOf("Lander", name), magnetOf("Station", name));
         Assert.Null(adapter("Lander").dockedAdapter);
         Assert.Null(adapter("Station").dockedAdapter);
         Assert.False(joint.enabled);
@@ -167,6 +168,7 @@ public class DockingTests
         Assert.Equal(180, magnet.localEulerAngles.z, 0.01f);
         Host.Step(50);
         Assert.Equal(0, magnet.localEulerAngles.z, 0.01f);
+        Assert.True(station.position.y - lander.position.y > 5, "the flipped magnets push the craft apart");
     }
 
     [Fact]
