@@ -113,11 +113,17 @@ public class DockingAdapter : MonoBehaviour
         rightLock.magnet.flip(boostDuration);
     }
 
-    // Release lock on LIM side
+    // Release lock and fixed joint on LIM side
     private void undockSlave()
     {
         leftLock.setLocked(false);
         rightLock.setLocked(false);
+
+        if(dockingAdaptorLock != null)
+        {
+            dockingAdaptorLock.connectedBody = null;
+            dockingAdaptorLock.enabled = false;
+        }
         dockedAdapter = null;
     }
 

@@ -172,6 +172,21 @@ public class DockingTests
     }
 
     [Fact]
+    public void undockingAlsoReleasesTheOtherCraftsJoint()
+    {
+        Play.load("GameScene");
+        FixedJoint2D stationJoint = Play.find("Station").gameObject.AddComponent<FixedJoint2D>();
+        stationJoint.enabled = false;
+        Host.Step(2);
+        meet();
+        Host.Step(102);
+        Assert.True(stationJoint.enabled);
+        Play.get<LanderControl>("Lander").undock();
+        Assert.False(stationJoint.enabled);
+        Assert.Null(stationJoint.connectedBody);
+    }
+
+    [Fact]
     public void losingTheContactDuringTheCountdownCancelsIt()
     {
         Play.startGame();
