@@ -42,7 +42,9 @@ public class Magnet : MonoBehaviour {
     }
 
     void OnTriggerStay2D(Collider2D collider) {
-        if (magnetList.Count == 0) {
+        // Called once per staying collider; only the first listed magnet's call runs the loop, so
+        // each magnet gets its forces once per step.
+        if (magnetList.Count == 0 || collider.GetComponent<Magnet>() != magnetList[0]) {
             return;
         }
 

@@ -187,6 +187,28 @@ public class DockingTests
     }
 
     [Fact]
+    public void aMagnetPullsEachMagnetInItsTriggerOncePerStep()
+    {
+        Play.startGame();
+        meet();
+        foreach (string name in locks) Host.EndContact(magnetOf("Lander", name), magnetOf("Station", name));
+        Rigidbody2D lander = Play.get<Rigidbody2D>("Lander");
+        lander.bodyType = RigidbodyType2D.Dynamic;
+        // The lander's velocity from one step of the station's LockL magnet holding these magnets.
+        Vector2 pull(params string[] landerLocks)
+        {
+            foreach (string name in landerLocks) Host.StartContact(magnetOf("Station", "LockL"), magnetOf("Lander", name));
+            Host.Step();
+            foreach (string name in landerLocks) Host.EndContact(magnetOf("Station", "LockL"), magnetOf("Lander", name));
+            lander.velocity = Vector2.zero;
+            Host.Step();
+            return lander.velocity;
+        }
+        Vector2 both = pull("LockL", "LockR");
+        Assert.True(Vector2.Distance(pull("LockL") + pull("LockR"), both) < 0.001f * both.magnitude);
+    }
+
+    [Fact]
     public void losingTheContactDuringTheCountdownCancelsIt()
     {
         Play.startGame();
