@@ -195,6 +195,8 @@ public class TerrainGenerator : MonoBehaviour
     {
         // Finds the chunk by the name makeChunk gave it; renaming either side breaks removal.
         GameObject chunk = transform.Find("Chunk " + chunkNum).gameObject;
+        // The mesh made in createChunk is not destroyed with its object.
+        Destroy(chunk.GetComponent<MeshFilter>().sharedMesh);
         Destroy(chunk);
     }
 
@@ -304,7 +306,7 @@ public class TerrainGenerator : MonoBehaviour
         Vector2[] _verticesCollider = new Vector2[_newVertices.Length];
         // Surface points, then the last floor point, then the first floor point, so the polygon
         // runs along the top and closes back under the chunk.
-        Vector2[] _floorCollider = new Vector2[_verticesCollider.Length / 2 + 1];
+        Vector2[] _floorCollider = new Vector2[_verticesCollider.Length / 2 + 2];
         for (int index = 0; index < _verticesCollider.Length; index++)
         {
             _verticesCollider[index] = _newVertices[index];

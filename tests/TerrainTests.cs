@@ -17,8 +17,10 @@ public class TerrainTests
         for (int n = -10; n < 10; n++)
         {
             Transform chunk = terrain.Find("Chunk " + n);
-            Assert.Equal(202, chunk.GetComponent<MeshFilter>().mesh.vertices.Length);
-            Assert.Equal(102, chunk.GetComponent<PolygonCollider2D>().points.Length);
+            Vector3[] vertices = chunk.GetComponent<MeshFilter>().mesh.vertices;
+            Assert.Equal(202, vertices.Length);
+            Assert.Equal(vertices.Take(101).Append(vertices[201]).Append(vertices[101]).Select(v => (Vector2)v),
+                chunk.GetComponent<PolygonCollider2D>().points);
             Assert.Equal(101, chunk.Find("VectorChunk " + n).GetComponent<LineRenderer>().positionCount);
             LandingZone pad = chunk.Find("LZ " + n).GetComponent<LandingZone>();
             Assert.True(pad.width % 2 == 0 && pad.width >= 6 && pad.width <= 14);
