@@ -155,6 +155,10 @@ public class InputControl : MonoBehaviour
         {
             uIControl.toggleAttitudeButtons(false);
         }
+        if (attitudeControl != AttitudeControl.AnalogSlider)
+        {
+            uIControl.toggleAttitudeSlider(false);
+        }
 
         // Every mode other than the enum's zero value resets the camera rotation each frame. Tilt
         // then turns it again.

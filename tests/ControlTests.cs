@@ -189,6 +189,7 @@ public class AttitudeTests
         Host.isEditor = false;
         Host.acceleration = new Vector3(0.5f, -0.5f, 0);
         Assert.True(turn() < 0);
+        Assert.False(Play.find("Canvas/AttitudeAnalogSlideBase").gameObject.activeSelf);
         Assert.True(Camera.main.transform.up.x > 0.1f);
         Host.isEditor = true;
 
