@@ -359,7 +359,8 @@ public class LanderControl : MonoBehaviour {
 
         // fuel fell below reserve - orbit is safe (end deorbit with fuel cut-off)
         if (fuel < oFuelLevel) {
-            // Once set, this stays true; getFuelPercent then reads against oFuelLevel.
+            // Once set, this stays true until fullFuel; getFuelPercent then reads against
+            // oFuelLevel.
             orbitFuelReserve = true;
         }
 
@@ -544,6 +545,7 @@ public class LanderControl : MonoBehaviour {
 
     public void fullFuel() {
         fuel = maxFuel;
+        orbitFuelReserve = false;
     }
 
     public float getFuelPercent() {
