@@ -9,16 +9,16 @@ public class StationControl : MonoBehaviour {
         stationRB = GetComponent<Rigidbody2D>();
 	}
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step
+	void FixedUpdate () {
         if (stationRB.velocity.y != 0) {
-            // Every frame it opposes vertical velocity in proportion to mass, damping the
+            // Every physics step it opposes vertical velocity in proportion to mass, damping the
             // station's vertical motion.
             stationRB.AddForce(new Vector2(0, -stationRB.velocity.y)*stationRB.mass);
         }
     }
 
-    private void FixedUpdate() {
+    private void Update() {
 
     }
 }
