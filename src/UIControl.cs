@@ -243,17 +243,15 @@ public class UIControl : MonoBehaviour
         float initOrtho = 20f;
         float maxOrtho = 70f;
 
-        float camOrthoMiniMax = 100f;
-        // Named in reverse: the "Max" value is the lower clamp bound and the "Min" value the
-        // upper.
-        float camOrthoMiniMin = 300f;
+        float camOrthoMiniMin = 100f;
+        float camOrthoMiniMax = 300f;
 
 
         Vector3 camPos = Camera.main.transform.position; //camera position
         
 
         Vector3 landerPos = lander.transform.position;  //lander position
-        float landerHeight = lander.terrainHeightMovingAvg;
+        float terrainHeight = lander.terrainHeightMovingAvg;
 
         float camHeight = landerPos.y;
 
@@ -266,9 +264,9 @@ public class UIControl : MonoBehaviour
 
         // Near the ground the camera holds a fixed height above terrain and the follow factor
         // drops back to its slow value.
-        if (camFloor && landerPos.y - landerHeight < minCamHeight)
+        if (camFloor && landerPos.y - terrainHeight < minCamHeight)
         {
-            camHeight = minCamHeight + landerHeight;
+            camHeight = minCamHeight + terrainHeight;
             lerpTransitionValue = slowCamLerp;
         }
         
@@ -315,9 +313,7 @@ public class UIControl : MonoBehaviour
         miniCam.transform.position = new Vector3(landerPos.x, miniCamHeight, camPos.z);
         // Minimap widens with horizontal speed: at 60 m/s it is 150 before the 100..300 clamp.
         miniCam.orthographicSize = 75f*(1 +  Mathf.Abs(lander.getVelocity().x)/60);
-        miniCam.orthographicSize = Mathf.Clamp(miniCam.orthographicSize, camOrthoMiniMax, camOrthoMiniMin);  
-
-        camPos = Camera.main.transform.position; //camera position
+        miniCam.orthographicSize = Mathf.Clamp(miniCam.orthographicSize, camOrthoMiniMin, camOrthoMiniMax);  
 
     }
 
@@ -345,7 +341,7 @@ public class UIControl : MonoBehaviour
     /// </summary>
     public void updateCargoUI(float[] resourceTank)
     {
-        ore1Display.text = resourceTank[0].ToString("F1"); ;
+        ore1Display.text = resourceTank[0].ToString("F1");
         ore2Display.text = resourceTank[1].ToString("F1");
         ore3Display.text = resourceTank[2].ToString("F1");
         iceDisplay.text = resourceTank[3].ToString("F1");
