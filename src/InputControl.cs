@@ -242,10 +242,10 @@ public class InputControl : MonoBehaviour
         // because Editor clicks (LMB) are registered independent of mobile touch.
         if (!isMouseOverUI() && Input.GetMouseButton(0))
         {
-            Vector2 notScreenPoint = Camera.main.WorldToScreenPoint(lander.transform.position);
+            Vector2 landerScreenPoint = Camera.main.WorldToScreenPoint(lander.transform.position);
             // Distance from the lander on screen, scaled so full throttle is reached at height/2.6
             // pixels. On a 1080-high screen that is about 415 pixels.
-            float pointThrottle = Vector2.Distance(notScreenPoint, Input.mousePosition) / (Screen.height / 2.6f);
+            float pointThrottle = Vector2.Distance(landerScreenPoint, Input.mousePosition) / (Screen.height / 2.6f);
             float throttleLimit = Mathf.Clamp(pointThrottle, 0, 1);
             lander.thrust(throttleLimit);
         }
