@@ -309,15 +309,13 @@ public class LanderControl : MonoBehaviour {
 
     //normal force control
     void OnCollisionEnter2D(Collision2D collision) {
-        ContactPoint2D[] contacts = collision.contacts;
         // Set on both enter and exit, so this is the contact count of the last event, not a total
         // across colliders.
-        collisions = contacts.Length;
+        collisions = collision.contacts.Length;
     }
     //normal force control
     void OnCollisionExit2D(Collision2D collision) {
-        ContactPoint2D[] contacts = collision.contacts;
-        collisions = contacts.Length;
+        collisions = collision.contacts.Length;
     }
 
     public float getFuelUse() {
@@ -466,18 +464,18 @@ public class LanderControl : MonoBehaviour {
         bool vel = (landerRB.velocity.magnitude <= 0.01f);
         bool coll = (collisions != 0);
         bool rot = (Vector3.Distance(landerRB.transform.up, Vector3.up) < 0.01f);
-        bool l = vel && coll && rot;
+        bool landed = vel && coll && rot;
 
         // landing buttons show before landing;
         if (!uIControl.windowOpen()) {
-            uIControl.displayLandButtons(l);
+            uIControl.displayLandButtons(landed);
         }
 
-        return l;
+        return landed;
     }
 
     //update landing zone (and resource, quantity based on held resource and gather rate)
-    public void getLandingZone(LandingZone landingZone) {
+    public void setLandingZone(LandingZone landingZone) {
         curLandingZone = landingZone;
     }
 
@@ -553,11 +551,9 @@ public class LanderControl : MonoBehaviour {
         if (!orbitFuelReserve) {
             // Before the reserve flag, the gauge covers only the fuel above oFuelLevel: 150 of 200
             // with reserve 100 reads 0.5.
-            float fuelUsedP = (fuel - oFuelLevel)/(maxFuel - oFuelLevel);
-            return fuelUsedP;
+            return (fuel - oFuelLevel)/(maxFuel - oFuelLevel);
         } else {
-            float fuelP = fuel/oFuelLevel;
-            return fuelP;
+            return fuel/oFuelLevel;
         }
 
     }

@@ -30,14 +30,14 @@ public class LandingZone : MonoBehaviour {
 
     void OnTriggerEnter2D(Collider2D collider) {
         if (collider.gameObject.layer == LayerMask.NameToLayer("Lander")) {
-            lander.getLandingZone(this);
+            lander.setLandingZone(this);
         }
     }
 
     void OnTriggerExit2D(Collider2D collider) {
         if (collider.gameObject.layer == LayerMask.NameToLayer("Lander")) {
             // Leaving clears the lander's zone, so drillResource has nothing to drill.
-            lander.getLandingZone(null);
+            lander.setLandingZone(null);
         }
     }
 
