@@ -67,7 +67,7 @@ public class TerrainGenerator : MonoBehaviour
         // The lander is told only once every chunk's heights exist, so getHeight is usable from
         // that call onward.
         lander.terrainGenerated();
-    }//LANDER.CS
+    }
     /// <summary> Remove all active chunks and re-create them, to get the new height vars </summary>
     public void refreshCurTerrain()
     {
@@ -77,7 +77,7 @@ public class TerrainGenerator : MonoBehaviour
             createChunk(displayedChunks[i]);
         }
     }
-    /// <summary> Destroys chunks that are no longer displayed. Creates chunks that are about to be displayed. Runs every 1 second or so (see LanderControl) </summary>
+    /// <summary> Destroys chunks that are no longer displayed. Creates chunks that are about to be displayed. Runs every frame (see UIControl) </summary>
     public void displayTerrain(float cameraPos)
     {
         // Integer division truncates toward zero, so positions from -99 to 99 all map to chunk 0
@@ -98,7 +98,7 @@ public class TerrainGenerator : MonoBehaviour
         }
         foreach (int chunkIndex in oldDisplayed)
             removeChunk(chunkIndex);
-        Debug.Log("Displaying terrain at " + cameraPos);//LanderControl.cs
+        Debug.Log("Displaying terrain at " + cameraPos);
     }
     /// <summary> Gets a Random Position (x), and then finds the height of the terrain at that point, then adds a little extra.
     /// A Vector2 is returned with the full position of the planet. </summary>
@@ -110,7 +110,7 @@ public class TerrainGenerator : MonoBehaviour
         float posY = getHeight(posX) + Random.Range(5f, 100f);
 
         return new Vector2(posX, posY);
-    }//LanderControl.cs
+    }
     /// <summary> Last year I had to floor and ceiling this value, but it appears this is fixed now. 
     /// Used by X axis to get the Y value </summary>
     public float getHeight(float floatPos)
@@ -129,7 +129,7 @@ public class TerrainGenerator : MonoBehaviour
         // Throws IndexOutOfRange for positions beyond about plus or minus generateRange *
         // chunkWidth.
         return posHeight[chunkIndex + generateRange, shiftInd];
-    }//LanderControl.cs
+    }
 
     /// <summary> Runs generateVerticesPerlin(), declaring new height points. Then runs generateLandingZone to create a landing zone </summary>
     private void generateChunk(int chunkNum)
@@ -207,9 +207,7 @@ public class TerrainGenerator : MonoBehaviour
         int chunkIndex = chunkNum + generateRange;//Offset by generate range 
         for (int posIndex = 0; posIndex < chunkWidth + 1; posIndex++)
         {
-            float newHeight = 0;
-            newHeight = perlinOctaves(chunkIndex, posIndex);
-            posHeight[chunkNum + generateRange, posIndex] = newHeight;
+            posHeight[chunkIndex, posIndex] = perlinOctaves(chunkIndex, posIndex);
         }
     }
     private float perlinOctaves(int chunkIndex, int posIndex)
@@ -261,7 +259,7 @@ public class TerrainGenerator : MonoBehaviour
         {
             interCnt++;
             float octHeight = thisHeight - nextHeight;
-            curOctave = thisHeight - (octHeight * ((float)interCnt / (float)frequency));
+            curOctave = thisHeight - (octHeight * ((float)interCnt / frequency));
         }
         return curOctave;
     }
@@ -284,15 +282,14 @@ public class TerrainGenerator : MonoBehaviour
         // the vertex layout from createChunk.
         for (int index = 0; index < triangles.Length / 2; index += 3)
         {
-            int loc = index;
-            triangles[loc] = loc / 3;
-            triangles[loc + 1] = (loc / 3) + 1;
-            triangles[loc + 2] = (loc / 3) + chunkWidth + 2;
+            triangles[index] = index / 3;
+            triangles[index + 1] = (index / 3) + 1;
+            triangles[index + 2] = (index / 3) + chunkWidth + 2;
 
-            int floorTri = loc + floorStart;
-            triangles[floorTri] = loc / 3;
-            triangles[floorTri + 1] = (loc / 3) + chunkWidth + 2;
-            triangles[floorTri + 2] = (loc / 3) + chunkWidth + 1;
+            int floorTri = index + floorStart;
+            triangles[floorTri] = index / 3;
+            triangles[floorTri + 1] = (index / 3) + chunkWidth + 2;
+            triangles[floorTri + 2] = (index / 3) + chunkWidth + 1;
         }
         return triangles;
     }
@@ -302,19 +299,16 @@ public class TerrainGenerator : MonoBehaviour
     /// </summary>
     private Vector2[] generateChunkCollider(Vector3[] _newVertices)
     {
-        //Reuse vertices to make triangular colliders
-        Vector2[] _verticesCollider = new Vector2[_newVertices.Length];
         // Surface points, then the last floor point, then the first floor point, so the polygon
         // runs along the top and closes back under the chunk.
-        Vector2[] _floorCollider = new Vector2[_verticesCollider.Length / 2 + 2];
-        for (int index = 0; index < _verticesCollider.Length; index++)
+        Vector2[] _colliderPath = new Vector2[_newVertices.Length / 2 + 2];
+        for (int index = 0; index < _newVertices.Length; index++)
         {
-            _verticesCollider[index] = _newVertices[index];
-            if (index < _verticesCollider.Length / 2) _floorCollider[index] = _newVertices[index];
-            else if (index == _verticesCollider.Length - 1) _floorCollider[_floorCollider.Length - 2] = _newVertices[index];
-            else if (index == _verticesCollider.Length / 2) _floorCollider[_floorCollider.Length - 1] = _newVertices[index];
+            if (index < _newVertices.Length / 2) _colliderPath[index] = _newVertices[index];
+            else if (index == _newVertices.Length - 1) _colliderPath[_colliderPath.Length - 2] = _newVertices[index];
+            else if (index == _newVertices.Length / 2) _colliderPath[_colliderPath.Length - 1] = _newVertices[index];
         }
-        return _floorCollider;
+        return _colliderPath;
     }
 
     private void createLandingZone(LandingZoneInfo landingZoneInfo, GameObject newChunk)
@@ -323,7 +317,7 @@ public class TerrainGenerator : MonoBehaviour
         newLandingZone.GetComponent<LandingZone>().width = landingZoneInfo.landingWidth;
         newLandingZone.transform.SetParent(newChunk.transform);
         // The small negative z draws the pad just in front of the terrain.
-        newLandingZone.transform.localPosition = new Vector3(landingZoneInfo.landingPos, landingZoneInfo.landingHeight, -1f * 0.01f);
+        newLandingZone.transform.localPosition = new Vector3(landingZoneInfo.landingPos, landingZoneInfo.landingHeight, -0.01f);
         newLandingZone.name = "LZ " + (landingZoneInfo.chunkIndex - generateRange);
         LandingZone tempLZ = newLandingZone.GetComponent<LandingZone>();
         tempLZ.quantity = landingZones[landingZoneInfo.chunkIndex].Quantity;
