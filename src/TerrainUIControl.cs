@@ -13,7 +13,7 @@ public class TerrainUIControl : MonoBehaviour
     private Slider ampSlider ;
     private Slider freqSlider;
     private Slider heightSlider;
-    private InputField SeedInput;
+    private InputField seedInput;
 
     Text octaves;
     Text amp;
@@ -32,7 +32,7 @@ public class TerrainUIControl : MonoBehaviour
         ampSlider = transform.Find("OptionsPanel").Find("AmpSlider").GetComponentInChildren<Slider>();
         freqSlider = transform.Find("OptionsPanel").Find("FreqSlider").GetComponentInChildren<Slider>();
         heightSlider = transform.Find("OptionsPanel").Find("HeightSlider").GetComponentInChildren<Slider>();
-        SeedInput = transform.Find("OptionsPanel").Find("SeedInput").GetComponentInChildren<InputField>();
+        seedInput = transform.Find("OptionsPanel").Find("SeedInput").GetComponentInChildren<InputField>();
 
 
         // Each value label is a sibling named "Text (1)" beside its slider.
@@ -71,7 +71,7 @@ public class TerrainUIControl : MonoBehaviour
         tGen.ampVar = ampSlider.value;
         tGen.freqVar = freqSlider.value;
         tGen.terrainHeight = heightSlider.value;
-        if (int.TryParse(SeedInput.text, out int newSeed)) tGen.worldSeed = newSeed;
+        if (int.TryParse(seedInput.text, out int newSeed)) tGen.worldSeed = newSeed;
 
         octaves.text = tGen.detailLevel.ToString("F0");
         amp.text = tGen.ampVar.ToString("F1");
