@@ -9,10 +9,10 @@ public class Section  {
 
     public Section (int sectionInt, char letter) {
 		sectionNum = sectionInt + "" + letter;
-		int z = (letter == 'E' ? 1 : -1);
-		minChunk = z * (sectionInt * numSectionChunks);
+		int sign = (letter == 'E' ? 1 : -1);
+		minChunk = sign * (sectionInt * numSectionChunks);
 		// 'E' gives 12E → chunks 120..130; any other letter counts as west, so 5W → -50..-60.
-		maxChunk = minChunk + (numSectionChunks * z);
+		maxChunk = minChunk + (numSectionChunks * sign);
     }
 
 }

@@ -63,15 +63,15 @@ public class SectionDirectory : MonoBehaviour {
 			GameObject sectionLinkObject = Instantiate(Resources.Load ("Prefabs/SectionLink")) as GameObject;
 			sectionLinkObject.transform.SetParent(sectionListUI, false);
 
-			Button clickbutt = sectionLinkObject.transform.Find ("SectionButton").GetComponent<Button> ();
-			Button infobutt = sectionLinkObject.transform.Find ("InfoButton").GetComponent<Button> ();
+			Button sectionButton = sectionLinkObject.transform.Find ("SectionButton").GetComponent<Button> ();
+			Button infoButton = sectionLinkObject.transform.Find ("InfoButton").GetComponent<Button> ();
 			
 			// The lambda captures s, so each button jumps to its own section's chunk range.
-			clickbutt.onClick.AddListener(delegate {
+			sectionButton.onClick.AddListener(delegate {
 				lander.randomTeleportChunk(s.minChunk, s.maxChunk);
 			});
 
-			clickbutt.GetComponentInChildren<Text>().text = s.sectionNum;
+			sectionButton.GetComponentInChildren<Text>().text = s.sectionNum;
 
 		}
 	}
