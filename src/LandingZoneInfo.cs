@@ -17,8 +17,8 @@ public class LandingZoneInfo
         landingHeight = _landingHeight;
         // Casting the float draw picks each enum value with roughly equal odds; this assumes the
         // enum values are 0..N-1.
-        resourceType = (ResourceType)(int)Random.Range(0f, (float)System.Enum.GetValues(typeof(ResourceType)).Length);
+        resourceType = (ResourceType)(int)Random.Range(0f, System.Enum.GetValues(typeof(ResourceType)).Length);
         // Narrower pads can hold more: width 6 allows up to 1000 units, width 14 only up to 200.
-        Quantity = Random.Range((float)numResourceUnits, numResourceUnits * (16f - landingWidth));
+        Quantity = Random.Range(numResourceUnits, numResourceUnits * (16f - landingWidth));
     }
 }
