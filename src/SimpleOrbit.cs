@@ -73,8 +73,8 @@ public class SimpleOrbit : MonoBehaviour {
     private float getOrbitVelocity(float altitude) {
 
         // Clamped to 1 so the radius sum stays positive.
-        float normalizedOrbitAltitude = Mathf.Clamp(altitude, 1, Mathf.Infinity);
-        return Mathf.Sqrt(gConst * mMass / (mRadius + normalizedOrbitAltitude));
+        float clampedAltitude = Mathf.Clamp(altitude, 1, Mathf.Infinity);
+        return Mathf.Sqrt(gConst * mMass / (mRadius + clampedAltitude));
     }
 
     //set object's orbit at the given altitude
