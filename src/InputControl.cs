@@ -160,9 +160,8 @@ public class InputControl : MonoBehaviour
             uIControl.toggleAttitudeSlider(false);
         }
 
-        // Every mode other than the enum's zero value resets the camera rotation each frame. Tilt
-        // then turns it again.
-        if (attitudeControl != 0) // Maintain camera up vector (y+) for touch controls
+        // Every mode other than Tilt resets the camera rotation each frame; Tilt turns it itself.
+        if (attitudeControl != AttitudeControl.Tilt) // Maintain camera up vector (y+) for touch controls
         {
             Camera.main.transform.eulerAngles = Vector3.zero;
         }

@@ -595,8 +595,8 @@ public class UIControl : MonoBehaviour
     public void setAttitudeControl(int value)
     {
         inputControl.setControlAttitude(value);
-        // The invert option only shows for attitude mode 1, Buttons in AttitudeControl order.
-        if (value == 1)
+        // The invert option only shows for the Buttons attitude mode.
+        if (value == (int)AttitudeControl.Buttons)
         {
             invertToggle.gameObject.SetActive(true);
         }
