@@ -88,21 +88,12 @@ public class DockingAdapter : MonoBehaviour
             return;
         }
 
-        // Both locks are cleared before the joint is released and the magnets repel, so the
-        // magnets push against an unlocked pair.
-        leftLock.setLocked(false);
-        rightLock.setLocked(false);
-
-        if(dockingAdaptorLock != null)
-        {
-            dockingAdaptorLock.connectedBody = null;
-            dockingAdaptorLock.enabled = false;
-        }
-
-        // The other side's state is cleared too, so neither adapter still points at the other.
-        dockedAdapter.undockSlave();
+        // Both sides' locks and joints are released before the magnets repel, so the magnets push
+        // against an unlocked pair, and neither adapter still points at the other.
+        DockingAdapter mate = dockedAdapter;
+        undockSlave();
+        mate.undockSlave();
         magnetBoost();
-        dockedAdapter = null;
     }
 
     // Repel Magnets regardless of lock overpowered
